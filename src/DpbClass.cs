@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.IO;
 using IXVEVO.Libraries.Cva;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Core;
 using System.Reflection;
 
