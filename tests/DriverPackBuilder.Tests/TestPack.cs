@@ -86,6 +86,24 @@ namespace DriverPackBuilder.Tests
 
         public object BuildPack() => Run(Dpb.backgroundWorker_Build, Dpb.ListCandidateSoftPaqs.Select(r => r.CvaFilename).ToArray());
 
+        /// <summary>
+        /// A pack with candidate sp100 (two INF paths) and rejected sp200, analyzed and built, with
+        /// the summary lists filled from the build's records as the example fills them.
+        /// </summary>
+        public static TestPack Built()
+        {
+            var pack = new TestPack();
+            pack.SoftPaq("sp100", Cva(astrInfPaths: new[] { @"src\x64", @"src\x86" }), "src/x64/a.inf", "src/x86/b.inf");
+            pack.SoftPaq("sp200", Cva(strCompliant: "NO"), "setup.exe");
+            pack.Analyze();
+            pack.BuildPack();
+            foreach (var rec in pack.Dpb.ListDirectoriesInDriverPack)
+            {
+                pack.Dpb.ListSuccessfulDirectories.Add(new DpbClass.SummaryRecord { Status = "Success", SoftPaqID = "sp100", Name = "Contoso Driver", Version = "1.0", CvaFilename = rec.CvaFilename, DpbDirectory = rec.DpbDirectory, Message = rec.Message });
+            }
+            return pack;
+        }
+
         public string InLevel2(string strRelative) => Path.Combine(Dpb.Level2, strRelative.Replace('/', Path.DirectorySeparatorChar));
 
         public void Dispose()
