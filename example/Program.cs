@@ -44,16 +44,8 @@ namespace IXVEVO.Examples.DriverPackBuilder
 
             // 2. Analyze
             PrintResult("Analyze", RunWorker(dpb.backgroundWorker_Analyze, null));
-            Console.WriteLine("Candidates: {0}", dpb.ListCandidateSoftPaqs.Count);
-            foreach (DpbClass.BuildRecord rec in dpb.ListCandidateSoftPaqs)
-            {
-                Console.WriteLine("  {0}  {1}  DPB-compliant: {2}", rec.SoftPaqID, rec.Name, rec.DpbCompliant);
-            }
-            Console.WriteLine("Rejected: {0}", dpb.ListRejectedSoftPaqs.Count);
-            foreach (DpbClass.BuildRecord rec in dpb.ListRejectedSoftPaqs)
-            {
-                Console.WriteLine("  {0}  {1}  DPB-compliant: {2}", rec.SoftPaqID, rec.Name, rec.DpbCompliant);
-            }
+            PrintBuildRecords("Candidates", dpb.ListCandidateSoftPaqs);
+            PrintBuildRecords("Rejected", dpb.ListRejectedSoftPaqs);
             dpb.LogAnalyzeSummary();
 
             if (dpb.ListCandidateSoftPaqs.Count == 0)
@@ -115,6 +107,19 @@ namespace IXVEVO.Examples.DriverPackBuilder
             if (oResult != null)
             {
                 Console.WriteLine("{0}: {1}", strStep, oResult);
+            }
+        }
+
+        /// <summary>
+        /// Prints the SoftPaqs of an analyze list
+        /// </summary>
+        private static void PrintBuildRecords(string strTitle, List<DpbClass.BuildRecord> listRecords)
+        {
+            Console.WriteLine("{0}: {1}", strTitle, listRecords.Count);
+
+            foreach (DpbClass.BuildRecord rec in listRecords)
+            {
+                Console.WriteLine("  {0}  {1}  DPB-compliant: {2}", rec.SoftPaqID, rec.Name, rec.DpbCompliant);
             }
         }
 
