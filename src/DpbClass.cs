@@ -9,6 +9,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Core;
 using System.Reflection;
+using System.Security;
 
 namespace IXVEVO.Libraries.DriverPackBuilder
 {
@@ -1002,13 +1003,11 @@ namespace IXVEVO.Libraries.DriverPackBuilder
                                     sw.WriteLine(string.Format("{0:s}<HPDriverPack schemaVersion=\"1.0\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:noNamespaceSchemaLocation=\"{1:s}\">", PadLeft(0), constManifestXsdFilename));
 
                                     sw.WriteLine(string.Format("{0:s}<Info>", PadLeft(2)));
-                                    // Values are written without XML escaping, so "&" or "<" in a
-                                    // name produces a malformed manifest.
-                                    sw.WriteLine(string.Format("{0:s}<DriverPackTitle>{1:s}</DriverPackTitle>", PadLeft(4), Name));
+                                    sw.WriteLine(string.Format("{0:s}<DriverPackTitle>{1:s}</DriverPackTitle>", PadLeft(4), SecurityElement.Escape(Name)));
                                     // This is the local UTC time string, not ISO 8601, so it may
                                     // not validate as the schema's xs:dateTime.
                                     sw.WriteLine(string.Format("{0:s}<CreatedTime>{1:s}</CreatedTime>", PadLeft(4), System.DateTime.Now.ToUniversalTime()));
-                                    sw.WriteLine(string.Format("{0:s}<Author>{1:s}</Author>", PadLeft(4), Author));
+                                    sw.WriteLine(string.Format("{0:s}<Author>{1:s}</Author>", PadLeft(4), SecurityElement.Escape(Author)));
                                     sw.WriteLine(string.Format("{0:s}<GeneratedBy>", PadLeft(4)));
                                     sw.WriteLine(string.Format("{0:s}<Tool>{1:s}</Tool>", PadLeft(6), constApplicationName));
                                     string strVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
@@ -1035,14 +1034,14 @@ namespace IXVEVO.Libraries.DriverPackBuilder
 
                                             strSoftPaqID = rec.SoftPaqID;
                                             sw.WriteLine(string.Format("{0:s}<SoftPaq>", PadLeft(4)));
-                                            sw.WriteLine(string.Format("{0:s}<SoftPaqNumber>{1:s}</SoftPaqNumber>", PadLeft(6), rec.SoftPaqID));
-                                            sw.WriteLine(string.Format("{0:s}<SoftPaqTitle>{1:s}</SoftPaqTitle>", PadLeft(6), rec.Name));
-                                            sw.WriteLine(string.Format("{0:s}<Version>{1:s}</Version>", PadLeft(6), rec.Version));
+                                            sw.WriteLine(string.Format("{0:s}<SoftPaqNumber>{1:s}</SoftPaqNumber>", PadLeft(6), SecurityElement.Escape(rec.SoftPaqID)));
+                                            sw.WriteLine(string.Format("{0:s}<SoftPaqTitle>{1:s}</SoftPaqTitle>", PadLeft(6), SecurityElement.Escape(rec.Name)));
+                                            sw.WriteLine(string.Format("{0:s}<Version>{1:s}</Version>", PadLeft(6), SecurityElement.Escape(rec.Version)));
                                             sw.WriteLine(string.Format("{0:s}<IncludedDir>", PadLeft(6)));
-                                            sw.WriteLine(string.Format("{0:s}<Dir>{1:s}</Dir>", PadLeft(8), rec.DpbDirectory));
+                                            sw.WriteLine(string.Format("{0:s}<Dir>{1:s}</Dir>", PadLeft(8), SecurityElement.Escape(rec.DpbDirectory)));
                                         }
                                         else
-                                            sw.WriteLine(string.Format("{0:s}<Dir>{1:s}</Dir>", PadLeft(8), rec.DpbDirectory));
+                                            sw.WriteLine(string.Format("{0:s}<Dir>{1:s}</Dir>", PadLeft(8), SecurityElement.Escape(rec.DpbDirectory)));
                                     }
 
                                     // This closes the last open group. With no records,
@@ -1539,16 +1538,16 @@ namespace IXVEVO.Libraries.DriverPackBuilder
                                                                                 if (CopyFileToDirectoryIfNecessary(strTmpDpbFilename, strTargetRootDirectory, out strTargetFilename2))
                                                                                 {
                                                                                     // All have been copied successfully
-                                                                                    LogBuildStatus(string.Format("Directory [{0:s}] copied successfully.", strTargetDirectory), strTargetFilename1, strTargetDirectory, ref iNumberSoftPaqsProcessed, astrDpbCompliantSoftPaqs.Length);
+                                                                                    LogBuildStatus(string.Format("Directory [{0:s}] copied successfully.", strTargetDirectory), strFilename, strTargetDirectory, ref iNumberSoftPaqsProcessed, astrDpbCompliantSoftPaqs.Length);
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    LogBuildError(string.Format("DPB file [{0:s}] was not copied successfully.", strTmpDpbFilename), strTargetFilename1, strTargetDirectory, ref iNumberSoftPaqsProcessed, astrDpbCompliantSoftPaqs.Length, ref e);
+                                                                                    LogBuildError(string.Format("DPB file [{0:s}] was not copied successfully.", strTmpDpbFilename), strFilename, strTargetDirectory, ref iNumberSoftPaqsProcessed, astrDpbCompliantSoftPaqs.Length, ref e);
                                                                                 }
                                                                             }
                                                                             else
                                                                             {
-                                                                                LogBuildError(string.Format("CVA file [{0:s}] was not copied successfully.", strFilename), strTargetFilename1, strTargetDirectory, ref iNumberSoftPaqsProcessed, astrDpbCompliantSoftPaqs.Length, ref e);
+                                                                                LogBuildError(string.Format("CVA file [{0:s}] was not copied successfully.", strFilename), strFilename, strTargetDirectory, ref iNumberSoftPaqsProcessed, astrDpbCompliantSoftPaqs.Length, ref e);
                                                                             }
                                                                         }
                                                                         else
@@ -2070,6 +2069,7 @@ namespace IXVEVO.Libraries.DriverPackBuilder
             catch (System.Exception ex)
             {
                 m_Log.LogException(string.Format("[{0:s}] - {1:s}", strMethodName, ex.Message));
+                bSuccess = false;
             }
 
             m_Log.LogRoutineOut(strMethodName);
@@ -3023,10 +3023,10 @@ namespace IXVEVO.Libraries.DriverPackBuilder
         /// <returns></returns>
         private string ConvertToCSVField(string strField)
         {
-            string strConvertedField = strField;
+            string strConvertedField = strField ?? "";
 
             // Only fields containing a comma are quoted, and embedded quotes are not doubled. A
-            // null field throws here.
+            // null field, a key missing from the CVA file, is written empty.
             if (strConvertedField.IndexOf(",") >= 0)
             {
                 // Enclose field in quotes

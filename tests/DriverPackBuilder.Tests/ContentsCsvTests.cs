@@ -7,6 +7,7 @@ namespace DriverPackBuilder.Tests
         {
             using var pack = TestPack.Built();
             pack.Dpb.Name = "Pack, Audio";
+            pack.Dpb.ListRejectedSoftPaqs[0].Type = null; // as Analyze reads a CVA file without a Type line
 
             pack.Dpb.GenerateCommaSeparatedValuesFile();
 

@@ -10,6 +10,7 @@ namespace DriverPackBuilder.Tests
         public void Manifest_ValidatesAgainstItsSchemaWithOneElementPerSoftPaq()
         {
             using var pack = TestPack.Built();
+            pack.Dpb.Name = "R&D <Pack>";
 
             pack.Dpb.GenerateManifestXmlFile();
             pack.Dpb.GenerateManifestXsdFile();
@@ -22,6 +23,7 @@ namespace DriverPackBuilder.Tests
             var doc = XDocument.Load(reader);
 
             Assert.Empty(listErrors);
+            Assert.Equal("R&D <Pack>", (string)doc.Descendants("DriverPackTitle").Single());
             var softPaq = Assert.Single(doc.Descendants("SoftPaq"));
             Assert.Equal("sp100", (string)softPaq.Element("SoftPaqNumber"));
             Assert.Equal(2, softPaq.Descendants("Dir").Count());
